@@ -1,0 +1,26 @@
+using System;
+
+using System.Windows.Forms;
+
+namespace Aux_DS_GUI
+{
+    public class GUI_Passive_Panel : Panel
+    {
+        private const int WM_NCHITTEST = 0x84;
+        private const int HTTRANSPARENT = -1;
+
+        protected override void WndProc(ref Message m)
+        {
+            // Outside the designer, hit tests report transparent so child-free areas pass mouse
+            // input to the window behind.
+            if (!this.DesignMode && m.Msg == WM_NCHITTEST)
+            {
+                m.Result = (IntPtr)(HTTRANSPARENT);
+            }
+            else
+            {
+                base.WndProc(ref m);
+            }
+        }
+    }
+}
