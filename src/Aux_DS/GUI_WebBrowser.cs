@@ -106,4 +106,17 @@ namespace Aux_DS
             this.Cancel = cancel;
         }
     }
+
+/* DWebBrowserEvents2
+ * 
+ * The browser's COM event dispatch interface, with only the NewWindow3 member
+ * 
+ */
+
+    [ComImport, Guid("34A715A0-6587-11D0-924A-0020AFC7AC4D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface DWebBrowserEvents2
+    {
+        [DispId(273)]
+        void NewWindow3(ref object ppDisp, ref bool Cancel, uint dwFlags, string bstrUrlContext, string bstrUrl);
+    }
 }

@@ -157,8 +157,9 @@ namespace Aux_DS_CTRL
         }
 
         /// <summary>
-        /// Starts each method on its own background thread. The callback receives null, and the
-        /// parameters are paired with the methods by index.
+        /// Starts each method on its own background thread and waits for all of them before the
+        /// next pass. The callback receives null, and the parameters are paired with the methods
+        /// by index.
         /// </summary>
         public static void ExecuteParallel(List<MethodDelegate> param_methods, List<object> param_parameters, ThreadPriority param_priority = ThreadPriority.Normal, CallBackDelegate param_callback = null, ErrorHandlers param_errorHandler = ErrorHandlers.Continue_Callback, Form param_callbackInvokeContext = null, int param_executeCount = 1, int param_sleep_ms = 1)
         {
@@ -181,44 +182,48 @@ namespace Aux_DS_CTRL
 
                     for (int eef_i = 0; eef_i < param_methods.Count; eef_i++)
                     {
+                        // A method left unstarted by a Stop policy counts as ended.
                         if (eef_stop_loop == true)
                         {
-                            break;
+                            eef_is_done[eef_i] = true;
+                            continue;
                         }
 
-                        try
+                        // This copies the loop counter so each thread's lambda captures its
+                        // own index rather than the shared, still-changing eef_i.
+                        int eef_index = eef_i;
+                        new Thread(() =>
                         {
-                            // This copies the loop counter so each thread's lambda captures its
-                            // own index rather than the shared, still-changing eef_i.
-                            int eef_index = eef_i;
-                            new Thread(() =>
+                            try
                             {
                                 param_methods[eef_index](param_parameters[eef_index]);
-                            })
-                            { IsBackground = true }.Start();
-                        }
-                        catch (Exception eef_ex)
-                        {
-                            switch (param_errorHandler)
-                            {
-                                case ErrorHandlers.Continue_No_Callback:
-                                    eef_call_back = false;
-                                    break;
-                                case ErrorHandlers.Stop_Callback:
-                                    eef_stop_loop = true;
-                                    break;
-                                case ErrorHandlers.Stop_No_Callback:
-                                    eef_stop_loop = true;
-                                    eef_call_back = false;
-                                    break;
-                                case ErrorHandlers.Throw:
-                                    throw eef_ex;
                             }
-                        }
-                        // This is set once the thread is started, not when its method finishes.
-                        eef_is_done[eef_i] = true;
+                            catch (Exception eef_ex)
+                            {
+                                switch (param_errorHandler)
+                                {
+                                    case ErrorHandlers.Continue_No_Callback:
+                                        eef_call_back = false;
+                                        break;
+                                    case ErrorHandlers.Stop_Callback:
+                                        eef_stop_loop = true;
+                                        break;
+                                    case ErrorHandlers.Stop_No_Callback:
+                                        eef_stop_loop = true;
+                                        eef_call_back = false;
+                                        break;
+                                    case ErrorHandlers.Throw:
+                                        throw eef_ex;
+                                }
+                            }
+                            // Each thread sets its own flag once its method has ended.
+                            eef_is_done[eef_index] = true;
+                        })
+                        { IsBackground = true }.Start();
                     }
-                    while (eef_is_done.Any(c => false))
+                    // Contains reads the list without an enumerator, which the workers' writes
+                    // would invalidate.
+                    while (eef_is_done.Contains(false))
                     {
                         Thread.Sleep(100);
                     }

@@ -165,27 +165,34 @@ namespace Aux_DS_DATA
 
             // With several queries, enc_result holds the last non-empty result set. Empty result
             // sets never overwrite an earlier one.
-            if (task.enc_require_result) 
+            try
             {
-                foreach (string query in task.enc_sqls)
+                if (task.enc_require_result) 
                 {
-                    List<List<object>> result = Execute_Query(query, task.enc_comment);
-                    if (result.Count > 0)
+                    foreach (string query in task.enc_sqls)
                     {
-                        task.enc_result = result;
+                        List<List<object>> result = Execute_Query(query, task.enc_comment);
+                        if (result.Count > 0)
+                        {
+                            task.enc_result = result;
+                        }
+                    }
+                }
+                else
+                {
+                    foreach (string query in task.enc_sqls)
+                    {
+                        Execute_Command(query, task.enc_comment);
                     }
                 }
             }
-            else
+            catch (Exception e)
             {
-                foreach (string query in task.enc_sqls)
-                {
-                    Execute_Command(query, task.enc_comment);
-                }
+                // A failing statement ends the task. Its message goes into enc_error and the task
+                // is still handed on as done, so the queue thread goes on.
+                task.enc_error = e.Message;
             }
 
-            // If any query throws, done is never set and enc_error stays null. The exception
-            // propagates to the caller, or out of the queue thread.
             task.enc_done = true;
             OnTaskDone(new ObjectEventArgs(task));
 

@@ -85,8 +85,8 @@ namespace Aux_DS_DATA
 
         public bool Get_Has_Error()
         {
-            // An error exists only if enc_error was set. Execute_Task never sets it, so this
-            // reports false unless a caller sets the error.
+            // An error exists only if enc_error was set, which Execute_Task does when a statement
+            // fails.
             return this.error != null;
         }
     }

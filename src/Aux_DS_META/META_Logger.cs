@@ -40,7 +40,7 @@ namespace Aux_DS_META
             {
                 // The startup folder prefix and ".auth" are stripped. For example,
                 // "C:\App\alice.auth" becomes "alice".
-                defaultAuthenticator = files[0].Replace(Application.StartupPath + "\\", "").Replace(".auth", "");
+                defaultAuthenticator = files[0].Replace(Application.StartupPath + Path.DirectorySeparatorChar, "").Replace(".auth", "");
             }
         }
 
