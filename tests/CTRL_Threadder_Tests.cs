@@ -96,7 +96,7 @@ public class CTRL_Threadder_Tests
     {
         int runs = 0;
         ManualResetEvent called = new ManualResetEvent(false);
-        CTRL_Threadder.ExecuteParallel(new List<CTRL_Threadder.MethodDelegate> { p => { throw new Exception("failed"); }, p => Interlocked.Increment(ref runs) },
+        CTRL_Threadder.ExecuteParallel(new List<CTRL_Threadder.MethodDelegate> { p => Interlocked.Increment(ref runs), p => { throw new Exception("failed"); } },
             new List<object> { null, null }, ThreadPriority.Normal, r => called.Set(), CTRL_Threadder.ErrorHandlers.Stop_No_Callback, null, 3);
 
         Assert.False(called.WaitOne(1500));

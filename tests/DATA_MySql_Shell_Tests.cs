@@ -40,6 +40,7 @@ public class DATA_MySql_Shell_Tests
         }
 
         string log = File.ReadAllText(log_path);
+        File.Delete(log_path);
         Assert.Contains("<Member>SELECT id, name FROM direct_rows ORDER BY id</Member>" + Environment.NewLine + "<Member>select</Member>" + Environment.NewLine + "<Member>Done.</Member>", log);
         Assert.Contains("<Member>SELECT * FROM nosuch</Member>" + Environment.NewLine + "<Member>bad</Member>" + Environment.NewLine + "<Member>Failed, message: ", log);
     }
