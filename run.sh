@@ -18,22 +18,17 @@ fi
 $sudo mariadb-admin ping >/dev/null 2>&1 || $sudo service mariadb start
 $sudo mariadb -e "CREATE DATABASE IF NOT EXISTS aux_ds_test; CREATE USER IF NOT EXISTS 'aux_ds'@'localhost' IDENTIFIED BY 'aux_ds'; GRANT ALL ON aux_ds_test.* TO 'aux_ds'@'localhost';"
 
-if [ -z "${DISPLAY:-}" ]; then
-    export DISPLAY=:99
-    if [ ! -e /tmp/.X11-unix/X99 ]; then
-        Xvfb :99 -nolisten tcp >/dev/null 2>&1 &
-        sleep 1
-    fi
-fi
+# The tests, and the example when there is no display, run under their own virtual display.
+display=$([ -n "${DISPLAY:-}" ] || echo "xvfb-run -a")
 # META_Logger's default file path is built with a backslash.
 export MONO_IOMAP=all
 
 case "${1:-test}" in
     test)
-        dotnet test tests
+        xvfb-run -a dotnet test tests
         ;;
     example)
         dotnet build example
-        mono example/bin/Debug/net48/Aux_DS_Example.exe "${AUX_DS_TEST_DB:-Server=localhost;Database=aux_ds_test;Uid=aux_ds;Pwd=aux_ds;SslMode=Disabled}"
+        $display mono example/bin/Debug/net48/Aux_DS_Example.exe "${AUX_DS_TEST_DB:-Server=localhost;Database=aux_ds_test;Uid=aux_ds;Pwd=aux_ds;SslMode=Disabled}"
         ;;
 esac
