@@ -79,7 +79,7 @@ public class DATA_MySql_Shell_Tests
     }
 
     [Fact]
-    public void GetResult_Throws_A_Failed_Statement_And_The_Queue_Goes_On()
+    public void GetResult_Throws_A_Failed_Statement_And_The_Queue_Goes_On_Until_Disposed()
     {
         DATA_MySql_Shell shell = new DATA_MySql_Shell(connection_string, false, true);
 
@@ -87,6 +87,7 @@ public class DATA_MySql_Shell_Tests
         Exception failure = Assert.Throws<AggregateException>(() => failing.Wait(10000)).InnerException;
         Assert.Contains("nosuch", failure.Message);
         Assert.Equal(1, Convert.ToInt32(shell.GetResult("SELECT 1", "").Single().Single()));
-        shell.Deactivate_Queue();
+        shell.Dispose();
+        Assert.False(shell.enc_allow_queue);
     }
 }

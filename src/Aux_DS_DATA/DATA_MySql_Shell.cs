@@ -59,8 +59,9 @@ namespace Aux_DS_DATA
             if (!queue_running)
             {
                 // The queue runs ProcessQueue on a worker started through CTRL_Threadder.
-                // queue_running is set only once that thread begins, so calling this twice quickly
-                // can start two loops.
+                // queue_running is set before that thread begins, so calling this twice quickly
+                // does not start two loops.
+                this.queue_running = true;
                 CTRL_Threadder.Execute(ProcessQueue, null, param_priority, null, CTRL_Threadder.ErrorHandlers.Continue_Callback, null, 1, 1);
             }
         }
@@ -314,9 +315,13 @@ namespace Aux_DS_DATA
 
                 if (task != null)
                 {
-                    // tasks_done is written here without a lock while GetResult searches it from
-                    // another thread.
-                    tasks_done.Add(Execute_Task(task));
+                    task = Execute_Task(task);
+
+                    // GetResult searches tasks_done from another thread, so both lock it.
+                    lock (this.tasks_done)
+                    {
+                        tasks_done.Add(task);
+                    }
                 }
 
                 // The 1 ms sleep keeps the idle loop from spinning a core at full load.
@@ -338,7 +343,10 @@ namespace Aux_DS_DATA
 
             do
             {
-                result = tasks_done.Find(p => p.Get_ID() == targetId);
+                lock (this.tasks_done)
+                {
+                    result = tasks_done.Find(p => p.Get_ID() == targetId);
+                }
                 Thread.Sleep(100);
             }
             while (result == null);
@@ -400,8 +408,8 @@ namespace Aux_DS_DATA
 
         public void Dispose()
         {
-            // Only the logger is released. The queue thread keeps running unless Deactivate_Queue
-            // was called.
+            // The queue thread is stopped, after its current task, before the logger is released.
+            Deactivate_Queue();
             if (this.logger != null) { this.logger.Dispose(); }
         }
     }
