@@ -42,7 +42,7 @@ namespace Aux_DS_Example
                 bool queued = use_queue.Checked;
                 CTRL_Threadder.Execute(p => Run_Statement(sql, queued), null, ThreadPriority.Normal, r => outcome.Text = (string)r, CTRL_Threadder.ErrorHandlers.Continue_Callback, this);
             };
-            this.FormClosed += (s, e) => { shell.Deactivate_Queue(); shell.Dispose(); };
+            this.FormClosed += (s, e) => shell.Dispose();
         }
 
         string Run_Statement(string param_sql, bool param_queued)
