@@ -39,8 +39,6 @@ namespace Aux_DS_CTRL
                 object eef_result = null;
                 bool eef_stop_loop = false;
 
-                MethodInvoker eef_call_back_delegate = null;
-
                 int eef_execute_count = 0;
                 do
                 {
@@ -85,7 +83,7 @@ namespace Aux_DS_CTRL
                         return;
                     }
                     // Form.Invoke blocks the worker until the UI thread has run the callback.
-                    param_callbackInvokeContext.Invoke(eef_call_back_delegate ?? (eef_call_back_delegate = delegate { param_callback(eef_result); }));
+                    param_callbackInvokeContext.Invoke((MethodInvoker)delegate { param_callback(eef_result); });
                 }
             })
             { IsBackground = true, Priority = param_priority }.Start();
@@ -102,8 +100,6 @@ namespace Aux_DS_CTRL
             {
                 bool eef_call_back = true;
                 bool eef_stop_loop = false;
-
-                MethodInvoker eef_call_back_delegate = null;
 
                 int eef_execute_count = 0;
                 do
@@ -150,7 +146,7 @@ namespace Aux_DS_CTRL
                         param_callback(null);
                         return;
                     }
-                    param_callbackInvokeContext.Invoke(eef_call_back_delegate ?? (eef_call_back_delegate = delegate { param_callback(null); }));
+                    param_callbackInvokeContext.Invoke((MethodInvoker)delegate { param_callback(null); });
                 }
             })
             { IsBackground = true, Priority = param_priority }.Start();
@@ -167,8 +163,6 @@ namespace Aux_DS_CTRL
             {
                 bool eef_call_back = true;
                 bool eef_stop_loop = false;
-
-                MethodInvoker eef_call_back_delegate = null;
 
                 int eef_execute_count = 0;
                 do
@@ -238,7 +232,7 @@ namespace Aux_DS_CTRL
                         param_callback(null);
                         return;
                     }
-                    param_callbackInvokeContext.Invoke(eef_call_back_delegate ?? (eef_call_back_delegate = delegate { param_callback(null); }));
+                    param_callbackInvokeContext.Invoke((MethodInvoker)delegate { param_callback(null); });
                 }
             })
             { IsBackground = true, Priority = param_priority }.Start();
