@@ -6,7 +6,7 @@ using System.ComponentModel;
 
 namespace Aux_DS
 {
-/* BetterWebBrowser
+/* GUI_WebBrowser
  * 
  * GUI Web Browser that provides a NewWindow3 event for auomating click
  * tasks that would otherwise produce a popup window.
